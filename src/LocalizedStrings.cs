@@ -10,12 +10,29 @@
 internal sealed class LocalizedStrings
 {
 	/// <summary>
-	/// Stays null until something assigns it; this class exposes no accessor.
+	/// Created on the first read of ResourceManager.
 	/// </summary>
 	private static global::System.Resources.ResourceManager resourceMan;
 	private static global::System.Globalization.CultureInfo resourceCulture;
 
 	internal LocalizedStrings()
 	{
+	}
+
+	/// <summary>
+	///   Retourne l'instance ResourceManager mise en cache utilisée par cette classe.
+	/// </summary>
+	[global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+	internal static global::System.Resources.ResourceManager ResourceManager
+	{
+		get
+		{
+			if (object.ReferenceEquals(resourceMan, null))
+			{
+				global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Memo.src.LocalizedStrings", typeof(LocalizedStrings).Assembly);
+				resourceMan = temp;
+			}
+			return resourceMan;
+		}
 	}
 }

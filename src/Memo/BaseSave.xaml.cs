@@ -46,7 +46,7 @@ namespace Memo
 
 		void Copy(string sPath)
 		{
-			string fileName = "saveflag.def";
+			string fileName = "BDMemos.sdf";
 			// Name pattern must match the "Copie_de_*.mnk" search below, or older copies are never
 			// deleted.
 			string copyName = "Copie_de_" + this.baseName + ".mnk";
@@ -61,9 +61,9 @@ namespace Memo
 				for (int i = 2; i < 10000; i++)
 				{
 					string modificator = "_" + i.ToString();
-					// Inserting at ext + 1 puts the number after the dot: "Copie_de_X.mnk" becomes
-					// "Copie_de_X._2mnk", which the "*.mnk" search no longer matches.
-					string targetName = copyName.Insert(ext + 1, modificator);
+					// The number goes before the dot: "Copie_de_X.mnk" becomes "Copie_de_X_2.mnk",
+					// which the "Copie_de_*.mnk" search still matches.
+					string targetName = copyName.Insert(ext, modificator);
 					sCopyPath = Path.Combine(sPath, targetName);
 					if (!File.Exists(sCopyPath))
 					{
@@ -91,7 +91,7 @@ namespace Memo
 				string[] files = Directory.GetFiles(APPath, "Copie_de_*.mnk", SearchOption.TopDirectoryOnly);
 				for (int i = 0; i < files.Length; i++)
 				{
-					string sourcePath = Path.Combine(APPath, "saveflag.def");
+					string sourcePath = Path.Combine(APPath, "BDMemos.sdf");
 					// Skips the live source file if it ever matched the pattern, so the data being
 					// copied is never deleted.
 					if (string.Equals(files[i], sourcePath, StringComparison.CurrentCultureIgnoreCase))

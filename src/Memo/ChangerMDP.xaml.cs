@@ -58,11 +58,11 @@ namespace Memo
 		void DeclareUserRegistry()
 		{
 			this.CurrentPassword.ContextMenu = 
-			(ContextMenu)this.FindResource("FindMenu");
+			(ContextMenu)this.FindResource("contextMenu");
 			this.NewPasswordInput.ContextMenu = 
-			(ContextMenu)this.FindResource("FindMenu");
+			(ContextMenu)this.FindResource("contextMenu");
 			this.ConfirmPasswordInput.ContextMenu = 
-			(ContextMenu)this.FindResource("FindMenu");
+			(ContextMenu)this.FindResource("contextMenu");
 		}
 
 		protected override void OnInitialized(EventArgs e) 
@@ -76,10 +76,10 @@ namespace Memo
 			string pwOld = this.CurrentPassword.Password;
 			string validatePW = this.NewPasswordInput.Text;
 			solution = string.Empty;
-			// Each password text is used as the whole connection string, so pwOld is the Data
-			// Source value.
-			sCon1 = "Data Source=" + pwOld + ";";
-			sCon2 = "Data Source=" + validatePW + ";";
+			// sCon1 opens the database with the old password; sCon2, with an empty Data Source,
+			// names the new password the compaction gives it. Quotes are doubled as in EntreeMDP.
+			sCon1 = "Data Source=\"BDMemos.sdf\";Password=\"" + pwOld.Replace("\"", "\"\"") + "\";";
+			sCon2 = "Data Source=;Password=\"" + validatePW.Replace("\"", "\"\"") + "\";";
 			if (pwOld == string.Empty || (validatePW == string.Empty))
 			{
 				solution = 

@@ -56,7 +56,7 @@ namespace Memo
             // unchanged until OK.
             POINTPARAM = new Point[2] { POINTTEMP[0], POINTTEMP[1] };
             SetPicker();
-            Animations.Logs();
+            Animations.Start();
             ChangeRess();
 
         }  
@@ -249,7 +249,7 @@ namespace Memo
 
         private void ChoixFonts_Closed(object sender, System.EventArgs e)
         {
-            Animations.Log();
+            Animations.Stop();
         }
 
     }

@@ -14,7 +14,7 @@ namespace Memo
         {
             InitializeComponent();
             this.DataContext = SharedState.Texts;
-            Animations.Logs();
+            Animations.Start();
             ChangeRess();
         }
 
@@ -60,11 +60,11 @@ namespace Memo
         }
 
         /// <summary>
-        /// Paired with the Animations.Logs call in the constructor.
+        /// Paired with the Animations.Start call in the constructor.
         /// </summary>
         private void DialogBox_Closed(object sender, System.EventArgs e)
         {
-            Animations.Log();
+            Animations.Stop();
         }
     }
 }

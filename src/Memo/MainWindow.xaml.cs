@@ -363,6 +363,8 @@ namespace Memo
             int minMonth = 0;
             int minYear = 0;
 
+            // Selected again, so that the list shows the month in the new language.
+            monthComboBox.SelectedIndex = -1;
             monthComboBox.SelectedIndex = selMon;
 
             if (searchPanelGrid.Visibility == Visibility.Visible)
@@ -631,6 +633,9 @@ namespace Memo
             { q.Visibility = Visibility.Hidden; }
             foreach (DataRow x in dt.Rows)
             {
+                // BETWEEN compares dd/MM/yyyy as text, so notes of other months come back too.
+                if (!((string)x.ItemArray[0]).EndsWith(fd.Substring(2)))
+                    continue;
                 int d = DateTime.ParseExact((string)x.ItemArray[0], "dd/MM/yyyy", null).Day;
                 ((Button)dayButtonPanel.Children[d - 1]).Visibility = Visibility.Visible;
             }
@@ -730,7 +735,7 @@ namespace Memo
             chmdp.Owner = this;
             if(chmdp.ShowDialog().Value) //Modification du MDP courant
             {
-                MainSqlCon.ConnectionString = "Data Source =" + CurrentPW + "; Persist Security Info=False";
+                MainSqlCon.ConnectionString = "Data Source = \"BDMemos.sdf\"; Password=\"" + CurrentPW.Replace("\"", "\"\"") + "\"; Persist Security Info=False";
             }
             Password = chmdp.GetCurrentPassword();
             try
