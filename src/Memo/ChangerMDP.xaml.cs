@@ -92,8 +92,8 @@ namespace Memo
 				{
 					this.Display(false);
 					SqlCeEngine engine = new SqlCeEngine(sCon1);
-					// First call rebuilds in place; the second writes to the destination given by
-					// sCon2.
+					// First call rebuilds in place; the second, whose destination has no Data
+					// Source, rebuilds in place under the new password of sCon2.
 					engine.Compact(null);
 					engine.Compact(sCon2);
 					// Set only after both compactions succeed, so a failure leaves the stored
