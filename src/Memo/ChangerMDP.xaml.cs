@@ -112,8 +112,6 @@ namespace Memo
 				}
 				catch(Exception ex1)
 				{
-					// Exceptions other than SqlCeException leave solution empty, so an empty
-					// status is shown.
 					if (ex1 is SqlCeException)
 					{
 						int errorExp = (ex1 as SqlCeException).NativeError;
@@ -136,6 +134,9 @@ namespace Memo
 							}
 						}
 					}
+					else
+						solution = 
+						(string)SharedState.Texts["MEMO_ERREUR_INCONNU"];
 					this.CurrentPassword.Password = string.Empty;
 				}
 				finally

@@ -98,16 +98,23 @@ namespace Memo
                 catch (System.Exception ex)
                 {
                     // An old database format is upgraded once, then the open is tried again. The
-                    // called flag stops a second upgrade.
+                    // called flag stops a second upgrade; a failed upgrade gets its message below.
                     if (ex is SqlCeInvalidDatabaseFormatException && !called)
                     {
-                        SqlCeEngine engine = new
-                        SqlCeEngine(connstring);
-                        engine.Upgrade();
-                        called = true;
-                        continue;
+                        try
+                        {
+                            SqlCeEngine engine = new
+                            SqlCeEngine(connstring);
+                            engine.Upgrade();
+                            called = true;
+                            continue;
+                        }
+                        catch (System.Exception upgradeEx)
+                        {
+                            ex = upgradeEx;
+                        }
                     }
-                    else if (ex is SqlCeException)
+                    if (ex is SqlCeException)
                     {
                         int error;
 

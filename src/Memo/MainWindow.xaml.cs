@@ -342,8 +342,8 @@ namespace Memo
             finally
             {
                 fh?.Close();
+                base.OnClosed(e);
             }
-            base.OnClosed(e);
         }
 
         #endregion
@@ -1027,6 +1027,8 @@ namespace Memo
 
             if (searchTextBox.Text == string.Empty)
             {
+                // The scroll timer of a former search would read the status cleared above.
+                dtSearch.Stop();
                 searchTextBox.Focus();
                 return;
             }
@@ -1128,27 +1130,36 @@ namespace Memo
                     string content = (string)tbFind.Rows[i].ItemArray[1];
                     int index = content.IndexOf(text, StringComparison.CurrentCultureIgnoreCase);
 
-                    if (wholeWord)
+                    // Each occurrence is tried in turn; the note is dropped when none is left.
+                    while (index >= 0)
                     {
-                        before = index == 0 ? ' ' : content[index - 1];
-                        after = index + text.Length >= content.Length ? ' ' : content[index + text.Length];
-
-                        if (IsInsideWord(before, after))
+                        if (wholeWord)
                         {
-                            tbFind.Rows.RemoveAt(i);
-                            i--;
-                            continue;
+                            before = index == 0 ? ' ' : content[index - 1];
+                            after = index + text.Length >= content.Length ? ' ' : content[index + text.Length];
+
+                            if (IsInsideWord(before, after))
+                            {
+                                index = content.IndexOf(text, index + 1, StringComparison.CurrentCultureIgnoreCase);
+                                continue;
+                            }
                         }
+
+                        if (matchCase)
+                        {
+                            string found = content.Substring(index, text.Length);
+                            if (string.Compare(found, text, false) != 0)
+                            {
+                                index = content.IndexOf(text, index + 1, StringComparison.CurrentCultureIgnoreCase);
+                                continue;
+                            }
+                        }
+                        break;
                     }
-
-                    if (matchCase)
+                    if (index < 0)
                     {
-                        string found = content.Substring(index, text.Length);
-                        if (string.Compare(found, text, false) != 0)
-                        {
-                            tbFind.Rows.RemoveAt(i);
-                            i--;
-                        }
+                        tbFind.Rows.RemoveAt(i);
+                        i--;
                     }
                 }
             }
