@@ -1131,7 +1131,7 @@ namespace Memo
                     int index = content.IndexOf(text, StringComparison.CurrentCultureIgnoreCase);
 
                     // Each occurrence is tried in turn; the note is dropped when none is left.
-                    while (index >= 0)
+                    for (; index >= 0; index = content.IndexOf(text, index + 1, StringComparison.CurrentCultureIgnoreCase))
                     {
                         if (wholeWord)
                         {
@@ -1140,7 +1140,6 @@ namespace Memo
 
                             if (IsInsideWord(before, after))
                             {
-                                index = content.IndexOf(text, index + 1, StringComparison.CurrentCultureIgnoreCase);
                                 continue;
                             }
                         }
@@ -1150,7 +1149,6 @@ namespace Memo
                             string found = content.Substring(index, text.Length);
                             if (string.Compare(found, text, false) != 0)
                             {
-                                index = content.IndexOf(text, index + 1, StringComparison.CurrentCultureIgnoreCase);
                                 continue;
                             }
                         }
