@@ -15,17 +15,17 @@ namespace Memo
 		private DispatcherTimer TimerMsg = new DispatcherTimer();
 		private bool successOp = false;
 
-		public ChangerMDP(string file)
+		public ChangerMDP(string passwordHint)
 		{
 			this.InitializeComponent();
 			this.DataContext = 
 			SharedState.Texts;
-			DataBaseProvider(file);
-			DeclareUserRegistry();
+			SetPasswordHint(passwordHint);
+			LoadContextMenus();
 			SetBDAccess();
-			// This Tick overload hides the status message after two seconds and closes the dialog
-			// once a change succeeded.
-			TimerMsg.Tick += new EventHandler(DataBaseProvider);
+			// Hides the status message after two seconds and closes the dialog once a change
+			// succeeded.
+			TimerMsg.Tick += new EventHandler(TimerMsg_Tick);
 			TimerMsg.Interval = new TimeSpan(0, 0, 2);
 			this.CurrentPassword.Focus();
 			Animations.Start();
@@ -37,8 +37,8 @@ namespace Memo
 			double aspectRatio = this.Width/this.Height;
 			double fontSize;
 			Point p = Memo.MainWindow.GetRes(new Point(this.Width, this.Height), aspectRatio, out fontSize);
-			this.OldPasswordTip.FontSize = fontSize;
 			this.NewPasswordTip.FontSize = fontSize;
+			this.HintTip.FontSize = fontSize;
 			this.Width = p.X;
 			this.Height = p.Y;
 			this.InvalidateVisual();
@@ -55,13 +55,13 @@ namespace Memo
 				this.sqlCon.Close();
 		}
 
-		void DeclareUserRegistry()
+		void LoadContextMenus()
 		{
 			this.CurrentPassword.ContextMenu = 
 			(ContextMenu)this.FindResource("contextMenu");
 			this.NewPasswordInput.ContextMenu = 
 			(ContextMenu)this.FindResource("contextMenu");
-			this.ConfirmPasswordInput.ContextMenu = 
+			this.PasswordHintInput.ContextMenu = 
 			(ContextMenu)this.FindResource("contextMenu");
 		}
 
@@ -74,13 +74,13 @@ namespace Memo
 		{
 			string sCon1, sCon2, solution;
 			string pwOld = this.CurrentPassword.Password;
-			string validatePW = this.NewPasswordInput.Text;
+			string newPassword = this.NewPasswordInput.Text;
 			solution = string.Empty;
 			// sCon1 opens the database with the old password; sCon2, with an empty Data Source,
 			// names the new password the compaction gives it. Quotes are doubled as in EntreeMDP.
 			sCon1 = "Data Source=\"BDMemos.sdf\";Password=\"" + pwOld.Replace("\"", "\"\"") + "\";";
-			sCon2 = "Data Source=;Password=\"" + validatePW.Replace("\"", "\"\"") + "\";";
-			if (pwOld == string.Empty || (validatePW == string.Empty))
+			sCon2 = "Data Source=;Password=\"" + newPassword.Replace("\"", "\"\"") + "\";";
+			if (pwOld == string.Empty || (newPassword == string.Empty))
 			{
 				solution = 
 				(string)SharedState.Texts["PasswordEmpty"];
@@ -98,11 +98,11 @@ namespace Memo
 					engine.Compact(sCon2);
 					// Set only after both compactions succeed, so a failure leaves the stored
 					// password as it was.
-					MainWindow.CurrentPW = validatePW;
-					// Stores the confirm box text for GetCurrentPassword, not the value written to
+					MainWindow.CurrentPW = newPassword;
+					// Stores the hint box text for GetPasswordHint, not the value written to
 					// CurrentPW.
-					this.DataBaseProvider(this.ConfirmPasswordInput.Text);
-					this.ConfirmPasswordInput.Text = string.Empty;
+					this.SetPasswordHint(this.PasswordHintInput.Text);
+					this.PasswordHintInput.Text = string.Empty;
 					this.CurrentPassword.Password = string.Empty;
 					this.NewPasswordInput.Text = string.Empty;
 					solution = 
@@ -154,13 +154,13 @@ namespace Memo
 			this.CurrentPassword.Focus();
 		}
 
-		string confirmedPassword;
+		string passwordHint;
 		/// <summary>
-		/// Overloaded by the timer handler below; this one only records the string.
+		/// Records the hint that GetPasswordHint returns.
 		/// </summary>
-		void DataBaseProvider(string data)
+		void SetPasswordHint(string hint)
 		{
-			this.confirmedPassword = data;
+			this.passwordHint = hint;
 		}
 
 		void Display(bool on)
@@ -179,12 +179,12 @@ namespace Memo
 			SharedState.Texts["UpdateContent"];
 		}
 
-		public string GetCurrentPassword()
+		public string GetPasswordHint()
 		{
-			return this.confirmedPassword;
+			return this.passwordHint;
 		}
 
-		void DataBaseProvider(object sender, EventArgs e)
+		void TimerMsg_Tick(object sender, EventArgs e)
 		{
 			this.StatusText.Visibility = Visibility.Hidden;
 			TimerMsg.Stop();
@@ -203,7 +203,7 @@ namespace Memo
 			this.Close();
 		}
 
-		void OnClicked2(object sender, EventArgs e)
+		void WindowClosed(object sender, EventArgs e)
 		{
 			Animations.Stop();
 		}

@@ -21,13 +21,13 @@ namespace Memo
         private string currentMDP;       
         private string tous = "t";
 
-        public EntreeMDP(string text)
+        public EntreeMDP(string passwordHint)
         {
             try
             {
                 InitializeComponent();
                 this.DataContext = SharedState.Texts;
-                promptTextBlock.Text = text;
+                promptTextBlock.Text = passwordHint;
                 passwordBox.Focus();
                 // The password box uses the shared menu. Its Opened handler disables every item
                 // for a target that is not a TextBox.

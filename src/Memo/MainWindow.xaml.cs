@@ -37,7 +37,7 @@ namespace Memo
         private Label currDate, chDate;
 
         //Propriétés
-        private string Password;
+        private string PasswordHint;
         private static Point AppSize = new Point();
         
         //Search
@@ -99,7 +99,7 @@ namespace Memo
                 LoadAppConfig();
                 LoadAppSize();
 
-                EntreeMDP entree = new EntreeMDP(Password);
+                EntreeMDP entree = new EntreeMDP(PasswordHint);
                 if (!entree.ShowDialog().Value)
                 {
                     Close();
@@ -230,7 +230,7 @@ namespace Memo
                 if (File.Exists(strDataFile))
                 {
                     fh = File.Open(strDataFile, FileMode.Open);
-                    Password = (string)formatteur.Deserialize(fh);
+                    PasswordHint = (string)formatteur.Deserialize(fh);
 
                     SharedState.ChangeLanguage((string)formatteur.Deserialize(fh), new Control[] { this });
 
@@ -269,7 +269,7 @@ namespace Memo
             {
                 if (!File.Exists(strDataFile))
                 {
-                    Password = string.Empty;
+                    PasswordHint = string.Empty;
 
                     if (System.Globalization.CultureInfo.InstalledUICulture.TwoLetterISOLanguageName == "fr")
                         SharedState.ChangeLanguage("Français", new Control[] { this });
@@ -278,7 +278,7 @@ namespace Memo
                     return;
                 }
                 fh = File.Open(strDataFile, FileMode.Open);
-                Password = (string)formatteur.Deserialize(fh);
+                PasswordHint = (string)formatteur.Deserialize(fh);
 
                 SharedState.ChangeLanguage((string)formatteur.Deserialize(fh), new Control[] { this });
 
@@ -320,7 +320,7 @@ namespace Memo
                 else
                     fh = File.Open(strDataFile, FileMode.Truncate);
 
-                formatteur.Serialize(fh, Password);
+                formatteur.Serialize(fh, PasswordHint);
                 formatteur.Serialize(fh, SharedState.Texts["LanguageName"]);
                 formatteur.Serialize(fh, AppSize);
                 formatteur.Serialize(fh, noteTextBox.FontFamily.ToString());
@@ -731,13 +731,13 @@ namespace Memo
 
         private void ChangerMotDePasse(object sender, RoutedEventArgs e)
         {
-            ChangerMDP chmdp = new ChangerMDP(Password);
+            ChangerMDP chmdp = new ChangerMDP(PasswordHint);
             chmdp.Owner = this;
             if(chmdp.ShowDialog().Value) //Modification du MDP courant
             {
                 MainSqlCon.ConnectionString = "Data Source = \"BDMemos.sdf\"; Password=\"" + CurrentPW.Replace("\"", "\"\"") + "\"; Persist Security Info=False";
             }
-            Password = chmdp.GetCurrentPassword();
+            PasswordHint = chmdp.GetPasswordHint();
             try
             {
                 MainSqlCon.Open();
@@ -1314,7 +1314,7 @@ namespace Memo
         #region Sauvegarde_BDD
         private void BaseSauv(object sender, RoutedEventArgs e)
         {
-            BaseSave sr = new BaseSave(Password);
+            BaseSave sr = new BaseSave(PasswordHint);
             sr.Owner = this;
             sr.ShowDialog();
         }
