@@ -30,7 +30,7 @@ namespace Memo
             ContextMenu c = sender as ContextMenu;
             
             c.DataContext = SharedState.Texts;
-            c.FontSize = MainWindow.mainWindow.toolTip84.FontSize;
+            c.FontSize = MainWindow.mainWindow.searchToolTip.FontSize;
            
             // Items grow with the shared tooltip font size. At a size of 14, size is 2, giving a
             // width of 120 + 22 = 142 and a height of 29. At 10, size is -2, giving a width of 104

@@ -55,7 +55,7 @@ namespace Memo
             this.Height = p1.Y;
             // Copies the size-dependent font size onto this tooltip and the main window's
             // tooltips, which also sets the context menu's font size.
-            hintToolTip.FontSize = MainWindow.mainWindow.toolTip84.FontSize = MainWindow.mainWindow.toolTip99.FontSize = MainWindow.mainWindow.toolTip101.FontSize = fontsize;
+            hintToolTip.FontSize = MainWindow.mainWindow.searchToolTip.FontSize = MainWindow.mainWindow.previousResultToolTip.FontSize = MainWindow.mainWindow.nextResultToolTip.FontSize = fontsize;
             this.InvalidateVisual();
         }
 

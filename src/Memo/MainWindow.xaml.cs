@@ -213,7 +213,7 @@ namespace Memo
                 cbi.Content = i;
                 cbi.Background = colorYellow;
                 cbi.IsSelected = (i == Year) ? true : false;
-                dayComboBox.Items.Add(cbi);
+                searchYearComboBox.Items.Add(cbi);
             }
             monthComboBox.SelectedIndex = Month - 1;
         }
@@ -353,7 +353,7 @@ namespace Memo
         {
             int selMonth = monthComboBox.SelectedIndex;
             string Tag = (string)(sender as MenuItem).Tag;
-            SharedState.ChangeLanguage(Tag, new Control[] { this, toolTip101, toolTip99, toolTip84 });
+            SharedState.ChangeLanguage(Tag, new Control[] { this, nextResultToolTip, previousResultToolTip, searchToolTip });
 
             MonthsInList(selMonth);
         }
@@ -610,9 +610,9 @@ namespace Memo
                     ShowDayAlerts(nbrJMonth);
                     MonthDays(nbrJMonth);
                 }
-                calendarLabel45.Visibility = dayBtn[Convert.ToByte(nbrJMonth < 31)];
-                calendarLabel44.Visibility = dayBtn[Convert.ToByte(nbrJMonth < 30)];
-                calendarLabel43.Visibility = dayBtn[Convert.ToByte(nbrJMonth < 29)];
+                dayLabel31.Visibility = dayBtn[Convert.ToByte(nbrJMonth < 31)];
+                dayLabel30.Visibility = dayBtn[Convert.ToByte(nbrJMonth < 30)];
+                dayLabel29.Visibility = dayBtn[Convert.ToByte(nbrJMonth < 29)];
                 LoadDayText();
                 return true;
             }
@@ -984,7 +984,7 @@ namespace Memo
 
             if ((bool)allMonthsRadio.IsChecked)
             {
-                month = (string)SharedState.Texts["Tip_Today"];
+                month = (string)SharedState.Texts["Tip_AllMonths"];
                 mm = 0;
             }
             else
@@ -994,15 +994,15 @@ namespace Memo
             }
 
             string year;
-            if ((bool)allDaysRadio.IsChecked)
+            if ((bool)allYearsRadio.IsChecked)
             {
-                year = (string)SharedState.Texts["Tip_AllMonths"];
+                year = (string)SharedState.Texts["Tip_AllYears"];
                 yy = 0;
             }
             else
             {
-                year = dayComboBox.Text;
-                yy = Convert.ToInt16(dayComboBox.Text);
+                year = searchYearComboBox.Text;
+                yy = Convert.ToInt16(searchYearComboBox.Text);
             }
 
             string separateWords = (bool)wholeWordCheckBox.IsChecked ? (string)SharedState.Texts["Tip_MatchCase_True"] : (string)SharedState.Texts["Tip_MatchCase_False"];
@@ -1295,7 +1295,7 @@ namespace Memo
             rootWindow.InvalidateVisual();
             AppSize.X = rootWindow.ActualWidth;
             AppSize.Y = rootWindow.ActualHeight;
-            toolTip84.FontSize = toolTip99.FontSize = toolTip101.FontSize = toolTip101.FontSize + 1;
+            searchToolTip.FontSize = previousResultToolTip.FontSize = nextResultToolTip.FontSize = nextResultToolTip.FontSize + 1;
         }
 
         private void btzoomM(object sender, RoutedEventArgs e)
@@ -1308,7 +1308,7 @@ namespace Memo
             rootWindow.InvalidateVisual();
             AppSize.X = rootWindow.ActualWidth;
             AppSize.Y = rootWindow.ActualHeight;
-            toolTip84.FontSize = toolTip99.FontSize = toolTip101.FontSize = toolTip101.FontSize - 1;
+            searchToolTip.FontSize = previousResultToolTip.FontSize = nextResultToolTip.FontSize = nextResultToolTip.FontSize - 1;
         }
 
         #region Sauvegarde_BDD
