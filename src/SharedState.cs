@@ -18,7 +18,7 @@ public static class SharedState
 	/// Loads each language's texts from LocalizedStrings into Sections, keyed by its LanguageName:
 	/// French is the neutral language, English the "en" one.
 	/// </summary>
-	public static void CommandBinding()
+	public static void LoadLanguages()
 	{
 		foreach (CultureInfo culture in new CultureInfo[] { CultureInfo.InvariantCulture, new CultureInfo("en") })
 		{

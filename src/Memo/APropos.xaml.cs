@@ -42,7 +42,7 @@ namespace Memo
 			base.OnInitialized(e);
 		}
 
-		void OnFirstLoaded(object sender, EventArgs e)
+		void WindowClosed(object sender, EventArgs e)
 		{
 			Animations.Stop();
 		}
@@ -54,8 +54,8 @@ namespace Memo
 			string name = "Memo";
 			// Region code such as "FR" fills the lc field; the currency comes from the same
 			// region.
-			string LCID = System.Globalization.RegionInfo.CurrentRegion.Name;
-			string LID = System.Globalization.RegionInfo.CurrentRegion.ISOCurrencySymbol;
+			string region = System.Globalization.RegionInfo.CurrentRegion.Name;
+			string currency = System.Globalization.RegionInfo.CurrentRegion.ISOCurrencySymbol;
 			// Values are concatenated without URL encoding, so they must stay free of '&', spaces
 			// and similar characters.
 			url = url +
@@ -63,11 +63,11 @@ namespace Memo
 						"&business=" +
 						siteUrl +
 						"&lc=" +
-						LCID +
+						region +
 						"&item_name=" +
 						name +
 						"&currency_code=" +
-						LID +
+						currency +
 						"&bn=" +
 						"PP%2dDonationsBF";
 			// Hands the URL to the shell, which opens it in the default browser.

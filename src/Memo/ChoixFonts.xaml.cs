@@ -31,11 +31,11 @@ namespace Memo
         /// SetCurrentPoints or ResetCurrentPoints before the first dialog is built, because the
         /// constructor reads both entries.
         /// </summary>
-        static Point[] POINTTEMP;
+        static Point[] savedPoints;
         /// <summary>
-        /// Working copy edited while picking. OK commits it to POINTTEMP; Cancel drops it.
+        /// Working copy edited while picking. OK commits it to savedPoints; Cancel drops it.
         /// </summary>
-        static Point[] POINTPARAM;
+        static Point[] pickedPoints;
         TextBox _textbox;
 
         Color _colorBack = Colors.Transparent;
@@ -52,9 +52,9 @@ namespace Memo
             SetCurrentFonts();
             ChangePosPickers();
 
-            // Copies the two points into a new array, so picks made in this dialog leave POINTTEMP
+            // Copies the two points into a new array, so picks made in this dialog leave savedPoints
             // unchanged until OK.
-            POINTPARAM = new Point[2] { POINTTEMP[0], POINTTEMP[1] };
+            pickedPoints = new Point[2] { savedPoints[0], savedPoints[1] };
             SetPicker();
             Animations.Start();
             ChangeRess();
@@ -126,7 +126,7 @@ namespace Memo
 
         private void okbutton_Click(object sender, RoutedEventArgs e)
         {
-            SetCurrentPoints(POINTPARAM);
+            SetCurrentPoints(pickedPoints);
             this.DialogResult = true;
             this.Close();
         }
@@ -148,7 +148,7 @@ namespace Memo
             _isClick = false;
         }
 
-        private void imageCanvas_call(object sender, MouseEventArgs e)
+        private void PickColor(object sender, MouseEventArgs e)
         {
             if (_isClick == false)
                 return;
@@ -189,21 +189,21 @@ namespace Memo
 
                 sen.InvalidateVisual();
 
-                Color test;
+                Color color;
                 // The bytes are read as blue, green, red, alpha (Bgra32 order). Alpha is forced to
                 // 255, so every picked colour is opaque.
-                SetColorBack(test = Color.FromArgb(255, pixel[2], pixel[1], pixel[0]));
-                SolidColorBrush brush = new SolidColorBrush(test);
+                SetColorBack(color = Color.FromArgb(255, pixel[2], pixel[1], pixel[0]));
+                SolidColorBrush brush = new SolidColorBrush(color);
 
                 if (sen == foregroundCanvas)
                 {
                     this.sampleTextBox.Foreground = brush;
-                    POINTPARAM[0] = pt;
+                    pickedPoints[0] = pt;
                 }
                 else
                 {
                     this.sampleTextBox.Background = brush;
-                    POINTPARAM[1] = pt;
+                    pickedPoints[1] = pt;
                 }
             }
             catch (Exception) { }
@@ -224,7 +224,7 @@ namespace Memo
         // Accesseurs
         public static Point[] GetCurrentPoints()
         {
-            return POINTTEMP;
+            return savedPoints;
 
         }
 
@@ -233,7 +233,7 @@ namespace Memo
             // Stores a copy, so later edits to the caller's array do not change the saved
             // positions.
             Point[] temp = {Points[0],Points[1]};
-            POINTTEMP = temp;
+            savedPoints = temp;
         }
         public static void ResetCurrentPoints()
         {
@@ -244,7 +244,7 @@ namespace Memo
         {
             _isClick = true;
             // Makes a plain click pick a colour at once, without needing a mouse move.
-            imageCanvas_call(sender, (MouseEventArgs)e);
+            PickColor(sender, (MouseEventArgs)e);
         }
 
         private void ChoixFonts_Closed(object sender, System.EventArgs e)

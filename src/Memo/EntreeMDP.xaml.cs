@@ -35,9 +35,7 @@ namespace Memo
 
                 timer.Tick += new EventHandler(timer_Tick);
                 timer.Interval = new TimeSpan(0, 0, 2);
-                // Called once by hand to size the window. The two-second timer uses the other
-                // overload, which hides the error message.
-                timer_Tick();
+                ChangeRess();
             }
             catch (Exception ex)
             {
@@ -46,11 +44,11 @@ namespace Memo
 
         }
 
-        void timer_Tick()
+        void ChangeRess()
         {
-            double fontsize2 = this.Width / this.Height;
+            double aspectRatio = this.Width / this.Height;
             double fontsize;
-            Point p1 = MainWindow.GetRes(new Point(this.Width, this.Height), fontsize2, out fontsize);
+            Point p1 = MainWindow.GetRes(new Point(this.Width, this.Height), aspectRatio, out fontsize);
             this.Width = p1.X;
             this.Height = p1.Y;
             // Copies the size-dependent font size onto this tooltip and the main window's

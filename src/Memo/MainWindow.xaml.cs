@@ -60,8 +60,8 @@ namespace Memo
 
         // Base de données
         public static SqlCeConnection MainSqlCon;
-        private static SqlCeParameter DtExec = new SqlCeParameter("@DateSelect", SqlDbType.NChar);
-        private static SqlCeParameter curYear = new SqlCeParameter("@Year", SqlDbType.NChar);
+        private static SqlCeParameter dateParam = new SqlCeParameter("@DateSelect", SqlDbType.NChar);
+        private static SqlCeParameter lastDateParam = new SqlCeParameter("@Year", SqlDbType.NChar);
         private static SqlCeParameter txtR = new SqlCeParameter("@Txt", SqlDbType.NText);
         private static SqlCeCommand cmd;
 
@@ -95,7 +95,7 @@ namespace Memo
                 InitializeComponent();
                 
                 LoadColors();
-                SharedState.CommandBinding();
+                SharedState.LoadLanguages();
                 LoadAppConfig();
                 LoadAppSize();
 
@@ -352,8 +352,8 @@ namespace Memo
         private void LanguageChange(object sender, RoutedEventArgs e)
         {
             int selMonth = monthComboBox.SelectedIndex;
-            string Tag = (string)(sender as MenuItem).Tag;
-            SharedState.ChangeLanguage(Tag, new Control[] { this, nextResultToolTip, previousResultToolTip, searchToolTip });
+            string language = (string)(sender as MenuItem).Tag;
+            SharedState.ChangeLanguage(language, new Control[] { this, nextResultToolTip, previousResultToolTip, searchToolTip });
 
             MonthsInList(selMonth);
         }
@@ -387,7 +387,7 @@ namespace Memo
 
         #region Properties
 
-        private string ConvertString(string text)
+        private string Capitalize(string text)
         {
             text = text.Substring(0, 1).ToUpper() + text.Substring(1);
             return text;
@@ -406,7 +406,7 @@ namespace Memo
             set
             {
                 SetValue(DateActuProperty, value);
-                SetValue(DateActuChaineProperty, ConvertString(value.ToString("ddd d MMMM", new CultureInfo((string)SharedState.Texts["Language"]))));
+                SetValue(DateActuChaineProperty, Capitalize(value.ToString("ddd d MMMM", new CultureInfo((string)SharedState.Texts["Language"]))));
                 SetValue(SelectedIndexProperty, value.Year - 1900);
             }
         }
@@ -543,7 +543,7 @@ namespace Memo
 
         private void sbTimer_Tick(object sender, EventArgs e)
         {
-            clockStatusItem.Content = ConvertString(DateTime.Now.ToString("ddd d MMMM HH:mm:ss", new CultureInfo((string)SharedState.Texts["Language"])));
+            clockStatusItem.Content = Capitalize(DateTime.Now.ToString("ddd d MMMM HH:mm:ss", new CultureInfo((string)SharedState.Texts["Language"])));
             CommandManager.InvalidateRequerySuggested();
         }
 
@@ -627,7 +627,7 @@ namespace Memo
         {
             string fd = new DateTime(Year, Month, 1).ToString("dd/MM/yyyy");
             string ld = new DateTime(Year, Month, numDays).ToString("dd/MM/yyyy");
-            ShowDateHighlight("SELECT DateEnt FROM RemMonth WHERE DateEnt BETWEEN @facture AND @out ORDER BY DateEnt", fd, ld);
+            FillDayTable("SELECT DateEnt FROM RemMonth WHERE DateEnt BETWEEN @facture AND @out ORDER BY DateEnt", fd, ld);
 
             foreach (Button q in dayButtonPanel.Children)
             { q.Visibility = Visibility.Hidden; }
@@ -761,7 +761,7 @@ namespace Memo
 
         private void LoadDayText()
         {
-            ShowDateHighlight("SELECT DateEnt, Texte FROM RemMonth WHERE DateEnt = {0}", DateActu.ToString("dd/MM/yyyy"), string.Empty);
+            FillDayTable("SELECT DateEnt, Texte FROM RemMonth WHERE DateEnt = {0}", DateActu.ToString("dd/MM/yyyy"), string.Empty);
             string text;
             if (dt.Rows.Count > 0)
             {
@@ -829,7 +829,7 @@ namespace Memo
         private void SaveText(object sender, RoutedEventArgs e)
         {
             string sql = string.Empty;
-            ShowDateHighlight("SELECT DateEnt, Texte FROM RemMonth WHERE DateEnt = {0}", DateActu.ToString("dd/MM/yyyy"), string.Empty);
+            FillDayTable("SELECT DateEnt, Texte FROM RemMonth WHERE DateEnt = {0}", DateActu.ToString("dd/MM/yyyy"), string.Empty);
 
             if (dt.Rows.Count > 0)
             {
@@ -847,11 +847,11 @@ namespace Memo
             {
                 try
                 {
-                    DtExec = new SqlCeParameter("@facture", DateActu.ToString("dd/MM/yyyy"));
+                    dateParam = new SqlCeParameter("@facture", DateActu.ToString("dd/MM/yyyy"));
                     txtR = new SqlCeParameter("@Txt", noteTextBox.Text);
-                    string query = string.Format(sql, DtExec.ParameterName, txtR.ParameterName);
+                    string query = string.Format(sql, dateParam.ParameterName, txtR.ParameterName);
                     cmd = new SqlCeCommand(query, MainSqlCon);
-                    cmd.Parameters.Add(DtExec);
+                    cmd.Parameters.Add(dateParam);
                     cmd.Parameters.Add(txtR);
                     cmd.ExecuteNonQuery();
                 }
@@ -879,23 +879,23 @@ namespace Memo
             noteTextBox.Focus();
         }
 
-        private void ShowDateHighlight(string reqSTR, string firstD, string lastD)
+        private void FillDayTable(string reqSTR, string firstD, string lastD)
         {
             if (MainSqlCon == null)
             {
                 return;
             }
 
-            DtExec = new SqlCeParameter("@facture", firstD);
-            curYear = new SqlCeParameter("@out", lastD);
+            dateParam = new SqlCeParameter("@facture", firstD);
+            lastDateParam = new SqlCeParameter("@out", lastD);
 
-            string sql = string.Format(reqSTR, DtExec.ParameterName, curYear.ParameterName);
+            string sql = string.Format(reqSTR, dateParam.ParameterName, lastDateParam.ParameterName);
 
             dt.Clear();
 
             cmd = new SqlCeCommand(sql, MainSqlCon);
-            cmd.Parameters.Add(DtExec);
-            cmd.Parameters.Add(curYear);
+            cmd.Parameters.Add(dateParam);
+            cmd.Parameters.Add(lastDateParam);
             SqlCeDataAdapter da = new SqlCeDataAdapter(cmd);
             da.Fill(dt);
         }
