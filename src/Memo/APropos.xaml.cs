@@ -49,7 +49,6 @@ namespace Memo
 
 		void OnClicked(object sender, RoutedEventArgs e)
 		{
-			string url = String.Empty;
 			string siteUrl = "http://donations.example";
 			string name = "Memo";
 			// Region code such as "FR" fills the lc field; the currency comes from the same
@@ -58,7 +57,7 @@ namespace Memo
 			string currency = System.Globalization.RegionInfo.CurrentRegion.ISOCurrencySymbol;
 			// Values are concatenated without URL encoding, so they must stay free of '&', spaces
 			// and similar characters.
-			url = url +
+			string url =
 						"https://www.paypal.com/cgi-bin/webscr?cmd=_xclick" +
 						"&business=" +
 						siteUrl +

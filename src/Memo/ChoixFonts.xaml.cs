@@ -154,7 +154,7 @@ namespace Memo
                 return;
 
             Ellipse ellip;
-            Image im; ;
+            Image im;
 
             Canvas sen = sender as Canvas;
             Point pt = Mouse.GetPosition(sen);
@@ -232,8 +232,7 @@ namespace Memo
         {
             // Stores a copy, so later edits to the caller's array do not change the saved
             // positions.
-            Point[] temp = {Points[0],Points[1]};
-            savedPoints = temp;
+            savedPoints = new Point[] {Points[0],Points[1]};
         }
         public static void ResetCurrentPoints()
         {
@@ -244,7 +243,7 @@ namespace Memo
         {
             _isClick = true;
             // Makes a plain click pick a colour at once, without needing a mouse move.
-            PickColor(sender, (MouseEventArgs)e);
+            PickColor(sender, e);
         }
 
         private void ChoixFonts_Closed(object sender, System.EventArgs e)

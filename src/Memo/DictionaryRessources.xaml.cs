@@ -41,9 +41,7 @@ namespace Memo
             {
                 if (item as Separator == null)
                 {
-                    double width_temp = (double)c.Tag + (size > 0 ? (size) * 11 : (size) * 8);
-
-                    item.Width = width_temp;
+                    item.Width = (double)c.Tag + (size > 0 ? (size) * 11 : (size) * 8);
                     item.Height = 25 + size * 2;
                 }
             }

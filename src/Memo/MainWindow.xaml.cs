@@ -204,7 +204,7 @@ namespace Memo
                 ComboBoxItem cbi = new ComboBoxItem();
                 cbi.Content = i;
                 cbi.Background = colorYellow;
-                cbi.IsSelected = (i == Year) ? true : false;
+                cbi.IsSelected = i == Year;
                 yearComboBox.Items.Add(cbi);
             }
             for (int i = 1900; i < 2101; i++)
@@ -212,7 +212,7 @@ namespace Memo
                 ComboBoxItem cbi = new ComboBoxItem();
                 cbi.Content = i;
                 cbi.Background = colorYellow;
-                cbi.IsSelected = (i == Year) ? true : false;
+                cbi.IsSelected = i == Year;
                 searchYearComboBox.Items.Add(cbi);
             }
             monthComboBox.SelectedIndex = Month - 1;
@@ -657,7 +657,7 @@ namespace Memo
             for (d = 1; d <= numDays; d++)
             {
                 lbl = (Label)dayCellsPanel.Children[d - 1];
-                dayWeek = new DateTime(Year, Month, d).ToString("ddd", new CultureInfo((string)SharedState.Texts["Language"])).ToString().ToLower();
+                dayWeek = new DateTime(Year, Month, d).ToString("ddd", new CultureInfo((string)SharedState.Texts["Language"])).ToLower();
                 lbl.Content = dayWeek.Substring(0, 1).ToLower();
 
                 if (dayWeek == (string)SharedState.Texts["Week_Dimanche"])
