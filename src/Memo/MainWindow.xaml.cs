@@ -1024,11 +1024,11 @@ namespace Memo
             int m = 0, y = 0;
             resultCountLabel.Content = string.Empty;
             statusLabel.Content = string.Empty;
+            // The scroll timer of a former search would read the status cleared above.
+            dtSearch.Stop();
 
             if (searchTextBox.Text == string.Empty)
             {
-                // The scroll timer of a former search would read the status cleared above.
-                dtSearch.Stop();
                 searchTextBox.Focus();
                 return;
             }
@@ -1036,7 +1036,6 @@ namespace Memo
             cancelSearchButton.Visibility = Visibility.Visible;
             string chaine = new string(' ', 10);
             statusLabel.Content = chaine + searchTextBox.Text + chaine;
-            dtSearch.Stop();
             dtSearch = new DispatcherTimer();
             dtSearch.Tick += new EventHandler(ScrollSearchLabel);
             dtSearch.Interval = new TimeSpan(0, 0, 0, 0, 150);
